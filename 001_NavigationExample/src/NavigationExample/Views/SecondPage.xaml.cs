@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using Microsoft.Phone.Controls;
+
+namespace NavigationExample.Views
+{
+    public partial class SecondPage : PhoneApplicationPage
+    {
+        public SecondPage()
+        {
+            // Only loads the XAML; this page has no logic of its own.
+            InitializeComponent();
+        }
+    }
+}
