@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using WP7Framework.Framework.General;
 using SmartNavigation;
-using System.Windows.Threading;
 using NavigationExample.Views;
 
 namespace NavigationExample

@@ -140,7 +140,10 @@ namespace WP7Framework.Framework.General
                 }
 
                 if (_throttle > 0)
+                {
                     _canGroupExecute = false;
+                    RefreshCommands();
+                }
             }
 
             private void CommandBeforeCanExecute(CommandBase command, CanExecuteEventArgs e)
