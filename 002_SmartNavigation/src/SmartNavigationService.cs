@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Shell;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace SmartNavigation
 {
@@ -209,6 +210,14 @@ namespace SmartNavigation
                     using (var reader = new StreamReader(storage.OpenFile(entryStoragePath, FileMode.Open)))
                     {
                         entry = JsonConvert.DeserializeObject<NavigationEntry>(reader.ReadToEnd());
+                        // Json.NET reads each Value back loosely (a JObject, a long), so it is
+                        // brought back as the argument's recorded type.
+                        foreach (MethodCallArgument argument in entry.Arguments)
+                        {
+                            argument.Value = argument.Value == null
+                                                 ? null
+                                                 : JToken.FromObject(argument.Value).ToObject(argument.Type);
+                        }
                     }
                 }
             }

@@ -17,7 +17,7 @@ namespace SmartNavigation
             }
 
             // delete sub folders
-            string[] folders = storage.GetDirectoryNames(Path.Combine(path, "*.*"));
+            string[] folders = storage.GetDirectoryNames(Path.Combine(path.TrimStart('/'), "*.*"));
             foreach (string folder in folders)
             {
                 string folderPath = path + "/" + folder;
@@ -25,7 +25,7 @@ namespace SmartNavigation
             }
 
             // delete files
-            string[] files = storage.GetFileNames(Path.Combine(path, "*.*"));
+            string[] files = storage.GetFileNames(Path.Combine(path.TrimStart('/'), "*.*"));
             foreach (string file in files)
             {
                 storage.DeleteFile(Path.Combine(path, file));
