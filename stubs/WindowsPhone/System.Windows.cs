@@ -75,7 +75,8 @@ namespace System.Windows.Controls
         public event EventHandler<NavigationFailedEventArgs> NavigationFailed;
 
         /// <summary>
-        /// Finds the page as the phone finds the x:Class of the page's XAML: the path before '?',
+        /// Raises Navigating for a new navigation that the application starts and that can be
+        /// cancelled. Then finds the page as the phone finds the x:Class of the page's XAML: the path before '?',
         /// without ".xaml", each '/' read as '.', under the namespace of the application's class.
         /// Returns false when a Navigating handler cancels or no such page exists.
         /// </summary>
