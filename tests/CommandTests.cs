@@ -38,6 +38,7 @@ namespace Tests
             Assert.False(typed.CanExecute("no"));
             typed.Execute("value");
             Assert.Equal("value", received);
+            Assert.True(new Command<string>(parameter => { }, null).CanExecute((object)"any"));
         }
 
         [Fact]

@@ -93,7 +93,7 @@ namespace Tests
         public void AnEntryFoundOnlyInStorageRebuildsTheViewModel()
         {
             var userData = new UserData {FirstName = "Ada", SecondName = "Lovelace", Description = "notes"};
-            Service.Navigate<RecordingViewModel>(SecondPageUri, vm => vm.Load(userData, "text", 7));
+            Service.Navigate<RecordingViewModel>(SecondPageUri, vm => vm.Load(userData, "2026-12-13T10:00:00", 7));
             string storedId = TestApp.ShownUri.OriginalString.Split('=')[1];
             string newId = Guid.NewGuid().ToString();
             StorageUtils.Storage.CopyFile(Service.EntriesStoragePath + "/" + storedId,
@@ -104,7 +104,7 @@ namespace Tests
             var calls = ((RecordingViewModel)TestApp.Page.DataContext).Calls;
             var restored = Assert.IsType<UserData>(calls[0]);
             Assert.Equal(("Ada", "Lovelace", "notes"), (restored.FirstName, restored.SecondName, restored.Description));
-            Assert.Equal("text", calls[1]);
+            Assert.Equal("2026-12-13T10:00:00", calls[1]);
             Assert.Equal(7, calls[2]);
         }
 

@@ -209,9 +209,10 @@ namespace SmartNavigation
                 {
                     using (var reader = new StreamReader(storage.OpenFile(entryStoragePath, FileMode.Open)))
                     {
-                        entry = JsonConvert.DeserializeObject<NavigationEntry>(reader.ReadToEnd());
-                        // Json.NET reads each Value back loosely (a JObject, a long), so it is
-                        // brought back as the argument's recorded type.
+                        // Date-shaped strings stay strings, so each Value, read back loosely (a
+                        // JObject, a long), is brought back as the argument's recorded type.
+                        entry = JsonConvert.DeserializeObject<NavigationEntry>(reader.ReadToEnd(),
+                            new JsonSerializerSettings {DateParseHandling = DateParseHandling.None});
                         foreach (MethodCallArgument argument in entry.Arguments)
                         {
                             argument.Value = argument.Value == null

@@ -45,10 +45,12 @@ namespace SmartNavigation
 
         public static void CreateDirectoryIfNotExists(string path)
         {
-            IsolatedStorageFile storage = Storage;
-            if (!storage.DirectoryExists(path))
+            using (IsolatedStorageFile storage = Storage)
             {
-                storage.CreateDirectory(path);
+                if (!storage.DirectoryExists(path))
+                {
+                    storage.CreateDirectory(path);
+                }
             }
         }
     }

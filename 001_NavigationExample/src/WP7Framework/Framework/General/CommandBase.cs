@@ -223,9 +223,9 @@ namespace WP7Framework.Framework.General
             ExecuteInner();
         }
 
-        public void CanExecute()
+        public bool CanExecute()
         {
-            CanExecuteInner();
+            return CanExecuteInner();
         }
 
         protected override bool CanExecuteInner()
@@ -252,7 +252,7 @@ namespace WP7Framework.Framework.General
 
         protected override bool CanExecuteInner(object parameter)
         {
-            return _canExecute((T)parameter);
+            return _canExecute == null || _canExecute((T)parameter);
         }
 
         protected override void ExecuteInner(object parameter)
