@@ -209,8 +209,8 @@ namespace SmartNavigation
                 {
                     using (var reader = new StreamReader(storage.OpenFile(entryStoragePath, FileMode.Open)))
                     {
-                        // Date-shaped strings stay strings, so each Value, read back loosely (a
-                        // JObject, a long), is brought back as the argument's recorded type.
+                        // Date-shaped strings stay strings. Each Value, read back loosely (a
+                        // JObject, a long), is then brought back as the argument's recorded type.
                         entry = JsonConvert.DeserializeObject<NavigationEntry>(reader.ReadToEnd(),
                             new JsonSerializerSettings {DateParseHandling = DateParseHandling.None});
                         foreach (MethodCallArgument argument in entry.Arguments)
